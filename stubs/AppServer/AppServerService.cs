@@ -45,22 +45,20 @@ namespace AppServer
                 throw new FaultException("La sesión no ha ingresado con ProgramLogin");
         }
 
+        /// <summary>The provider's rows; callers hold the lock on proveedores.</summary>
         List<object> Filas(string proveedor)
         {
-            lock (proveedores)
-            {
-                if (!proveedores.ContainsKey(proveedor))
-                    proveedores[proveedor] = new List<object>();
-                return proveedores[proveedor];
-            }
+            if (!proveedores.ContainsKey(proveedor))
+                proveedores[proveedor] = new List<object>();
+            return proveedores[proveedor];
         }
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
             Registrar("AS_ApplyUpdates", ProviderName, Delta, MaxErrors, OwnerData);
-            List<object> filas = Filas(ProviderName);
-            lock (filas)
+            lock (proveedores)
             {
+                List<object> filas = Filas(ProviderName);
                 filas.Add(Delta);
                 OwnerData = filas.Count;
             }
@@ -71,9 +69,9 @@ namespace AppServer
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object[] Params, ref object OwnerData)
         {
             Registrar("AS_GetRecords", ProviderName, Count, Options, CommandText, Params, OwnerData);
-            List<object> filas = Filas(ProviderName);
-            lock (filas)
+            lock (proveedores)
             {
+                List<object> filas = Filas(ProviderName);
                 object[] leidas = filas.Take(Count == -1 ? filas.Count : Count).ToArray();
                 RecsOut = leidas.Length;
                 OwnerData = (CommandText ?? "null") + "," + string.Join(",", Params);
@@ -97,38 +95,35 @@ namespace AppServer
         public object AS_GetParams(string ProviderName, ref object OwnerData)
         {
             Registrar("AS_GetParams", ProviderName, OwnerData);
-            List<object> filas = Filas(ProviderName);
-            lock (filas)
-                return filas.Count;
+            lock (proveedores)
+                return Filas(ProviderName).Count;
         }
 
         public object AS_RowRequest(string ProviderName, object Row, int RequestType, ref object OwnerData)
         {
             Registrar("AS_RowRequest", ProviderName, Row, RequestType, OwnerData);
-            List<object> filas = Filas(ProviderName);
-            lock (filas)
-                return filas[Convert.ToInt32(Row)];
+            lock (proveedores)
+                return Filas(ProviderName)[Convert.ToInt32(Row)];
         }
 
         public void AS_Execute(string ProviderName, string CommandText, ref object Params, ref object OwnerData)
         {
             Registrar("AS_Execute", ProviderName, CommandText, Params, OwnerData);
-            List<object> filas = Filas(ProviderName);
-            lock (filas)
-                filas.Add(CommandText);
+            lock (proveedores)
+                Filas(ProviderName).Add(CommandText);
         }
 
         public int ProgramLogin(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
             Registrar("ProgramLogin", pDataIN);
-            string clave = pDataIN.Length > 1 ? Convert.ToString(pDataIN[1]) : "";
-            pDataOUT = new object[0];
-            if (string.IsNullOrEmpty(Convert.ToString(pDataIN[0])) || clave == "")
+            string nombre = Convert.ToString(pDataIN[0]), clave = pDataIN.Length > 1 ? Convert.ToString(pDataIN[1]) : "";
+            if (nombre == "" || clave == "")
             {
+                pDataOUT = new object[0];
                 pStError = "Usuario y clave son obligatorios";
                 return 1;
             }
-            usuario = Convert.ToString(pDataIN[0]);
+            usuario = nombre;
             pDataOUT = new object[] { usuario };
             pStError = "";
             return 0;
