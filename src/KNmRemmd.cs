@@ -47,12 +47,14 @@ namespace RemoteAppBridge
 
         /// <summary>
         /// Stores both values so InicializaServer can rebuild the channel later. Calling this again
-        /// replaces com without closing the previous channel.
+        /// aborts the previous channel before replacing com.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB) 
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+                ((IClientChannel)com).Abort();
             
             ServiceWrapper<RemoteAppBridge.ServiceReference.IAppServerService> serviceWrapper = new ServiceWrapper<RemoteAppBridge.ServiceReference.IAppServerService>(valueA, valueB);
             com = serviceWrapper.Channel;
@@ -60,9 +62,10 @@ namespace RemoteAppBridge
 
         #region INTERFACE DE MIDAS CONECTA ON PREMISE
         /// <summary>
-        /// On a dropped connection or a timeout, reconnects and repeats the update once. A second
-        /// failure is not caught by the handlers of this try, so it reaches COM as a raw exception.
-        /// The same applies to every other retry in this class.
+        /// On a dropped connection, reconnects and repeats the update once. A second failure is not
+        /// caught by the handlers of this try, so it reaches COM as a raw exception. The same
+        /// applies to every other retry in this class. A timeout may come after the server applied
+        /// the update, so it is reported with the session-expired Message and not repeated.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -93,16 +96,9 @@ namespace RemoteAppBridge
                 else
                     return ws_data_out;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-                object ws_data_out;
-                ws_data_out = this.com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-
-                if (ws_data_out == null)
-                    return DBNull.Value;
-                else
-                    return ws_data_out;
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex) 
             {
@@ -533,8 +529,8 @@ namespace RemoteAppBridge
         }
 
         /// <summary>
-        /// Reconnects and retries once on a dropped connection or a timeout. The SQL may therefore
-        /// run twice if the first request reached the server before the failure.
+        /// Reconnects and retries once on a dropped connection. A timeout may come after the
+        /// statement ran, so it is reported with the session-expired Message and not retried.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -563,16 +559,9 @@ namespace RemoteAppBridge
 
                 return ret;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-                object[] pData = (object[])pDataIN;
-                object[] ws_pDataOUT;
-
-                int ret = this.com.EjecutarSQL(pData, out ws_pDataOUT, out pStError);
-                pDataOUT = ws_pDataOUT;
-
-                return ret;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

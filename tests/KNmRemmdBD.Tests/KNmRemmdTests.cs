@@ -148,9 +148,24 @@ namespace RemoteAppBridge.Tests
         {
             Ingresar();
             TumbarSesion();
-            Assert.Equal(1, knmremmd.EjecutarSQL(new object[] { "SELECT" }, out salida, out error));
-            TumbarSesion();
             Assert.Equal("", appServer.AS_GetRecords("CAIDA", -1, out cuenta, 0, "SELECT", ref parametros, ref ownerData));
+        }
+
+        /// <summary>
+        /// Mono reports the first call after a dropped session as a TimeoutException. The server
+        /// may have applied an update or run a statement before a timeout, so neither is sent again.
+        /// </summary>
+        [Fact]
+        public void TiempoAgotadoNoRepiteActualizacionesNiSQL()
+        {
+            Ingresar();
+            TumbarSesion();
+            Assert.EndsWith("por favor ingrese nuevamente", Assert.Throws<COMException>(() => appServer.AS_ApplyUpdates("TIEMPO", "fila 1", 0, out cuenta, ref ownerData)).Message);
+            knmremmd.Set_Appserver("localhost", puerto);
+            Ingresar();
+            Assert.Equal(0, appServer.AS_GetParams("TIEMPO", ref ownerData));
+            TumbarSesion();
+            Assert.EndsWith("por favor ingrese nuevamente", Assert.Throws<COMException>(() => knmremmd.EjecutarSQL(new object[] { "SELECT" }, out salida, out error)).Message);
         }
 
         [Fact]
@@ -172,7 +187,7 @@ namespace RemoteAppBridge.Tests
         {
             Ingresar("");
             TumbarSesion();
-            Assert.Equal(Rechazo, Assert.Throws<COMException>(() => knmremmd.EjecutarSQL(new object[] { "SELECT" }, out salida, out error)).Message);
+            Assert.Equal(Rechazo, Assert.Throws<COMException>(() => appServer.AS_GetRecords("CAIDA", -1, out cuenta, 0, "SELECT", ref parametros, ref ownerData)).Message);
         }
 
         [Fact]
