@@ -21,8 +21,8 @@ namespace RemoteAppBridge
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_server;
+        private string g_port;
 
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
@@ -37,7 +37,7 @@ namespace RemoteAppBridge
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_port);
             // A return of 1 is treated as a failed login. ProgramLogin returns 0 on communication
             // and timeout errors, so a failed reconnect does not throw here. The retried call then
             // runs on the new channel.
@@ -46,17 +46,17 @@ namespace RemoteAppBridge
         }
 
         /// <summary>
-        /// Stores both values so InicializaServer can rebuild the channel later. Calling this again
-        /// aborts the previous channel before replacing com.
+        /// Stores the server and port so InicializaServer can rebuild the channel later. Calling this
+        /// again aborts the previous channel before replacing com.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB) 
+        public void Set_Appserver(string server, string port) 
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_server = server;
+            g_port = port;
             if (com != null)
                 ((IClientChannel)com).Abort();
             
-            ServiceWrapper<RemoteAppBridge.ServiceReference.IAppServerService> serviceWrapper = new ServiceWrapper<RemoteAppBridge.ServiceReference.IAppServerService>(valueA, valueB);
+            ServiceWrapper<RemoteAppBridge.ServiceReference.IAppServerService> serviceWrapper = new ServiceWrapper<RemoteAppBridge.ServiceReference.IAppServerService>(server, port);
             com = serviceWrapper.Channel;
         }
 
