@@ -321,10 +321,9 @@ namespace RemoteAppBridge
             try
             {
                 g_data_in = p_data_in;
-                object[] pDataIN = (object[])p_data_in;
 
                 object[] ws_data_out;
-                int ret = this.com.ProgramLogin(pDataIN, out ws_data_out, out p_txtError);
+                int ret = this.com.ProgramLogin((object[])p_data_in, out ws_data_out, out p_txtError);
             
                 p_data_out = ws_data_out;
 
@@ -451,9 +450,8 @@ namespace RemoteAppBridge
         {
             try
             {
-                object[] pData = (object[])pArrPrograma;
                 object[] ws_pDataOUT;
-                this.com.BuscarPathProgramaArreglo(pData, pStParams, pStTipUsua, pStCodUsua, out ws_pDataOUT);
+                this.com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out ws_pDataOUT);
                 
                 pDataOUT = ws_pDataOUT;
             }
@@ -479,11 +477,7 @@ namespace RemoteAppBridge
         {
             try
             {
-                object[] pData = (object[])pDataIN;
-
-                int ret = this.com.GenerarRMT(pData);
-
-                return ret;
+                return this.com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -507,8 +501,7 @@ namespace RemoteAppBridge
         {
             try
             {
-                object[] pData = (object[])pDataIN;
-                this.com.AsignaEmpresa(pData);
+                this.com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException ex)
             {
@@ -536,10 +529,9 @@ namespace RemoteAppBridge
         {
             try
             {
-                object[] pData = (object[])pDataIN;
                 object[] ws_pDataOUT;
 
-                int ret = this.com.EjecutarSQL(pData, out ws_pDataOUT, out pStError);
+                int ret = this.com.EjecutarSQL((object[])pDataIN, out ws_pDataOUT, out pStError);
                 pDataOUT = ws_pDataOUT;
 
                 return ret;
@@ -551,10 +543,9 @@ namespace RemoteAppBridge
             catch (CommunicationException)
             {
                 InicializaServer();
-                object[] pData = (object[])pDataIN;
                 object[] ws_pDataOUT;
 
-                int ret = this.com.EjecutarSQL(pData, out ws_pDataOUT, out pStError);
+                int ret = this.com.EjecutarSQL((object[])pDataIN, out ws_pDataOUT, out pStError);
                 pDataOUT = ws_pDataOUT;
 
                 return ret;
